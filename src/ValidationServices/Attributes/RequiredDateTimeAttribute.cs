@@ -1,0 +1,17 @@
+using System;
+
+namespace Zalnenor.Mpc.ValidationServices.Attributes
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public class RequiredDateTimeAttribute : ValidationAttribute
+    {
+        /// <summary>
+        /// Null and non-DateTime values fail. MinValue and MaxValue count as no date given.
+        /// </summary>
+        public override bool Validate(object container, object data, string[] propertyNames)
+        {
+            var email = data as DateTime?;
+            return email != null && email != DateTime.MaxValue && email != DateTime.MinValue;
+        }
+    }
+}
