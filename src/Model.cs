@@ -1,5 +1,6 @@
 using System;
 using Zalnenor.Mpc.Events;
+using Zalnenor.Mpc.Models;
 
 namespace Zalnenor.Mpc
 {

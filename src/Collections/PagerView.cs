@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Collections.ObjectModel;
-using Zalnenor.Mpc.ViewModels;
 using System.ComponentModel;
 using System.Globalization;
 using System.Collections;
@@ -14,6 +11,7 @@ using System.Collections.Specialized;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interactivity;
 using Zalnenor.Mpc.Events;
+using Zalnenor.Mpc.Filters;
 using Zalnenor.Mpc.Presenters;
 
 namespace Zalnenor.Mpc.Collections
@@ -22,7 +20,7 @@ namespace Zalnenor.Mpc.Collections
     /// Wrapper for paging or sorting requests.
     /// </summary>
     /// <typeparam name="T"></typeparam>
-    public class PagerView<T> : ObservableCollection<T>, ICollectionView, IPagedCollectionView where T : class
+    public class PagerView<T> : ObservableCollection<T>, ICollectionView, IPagedCollectionView, IDisposable where T : class
     {
         #region Constructors 
 
@@ -78,11 +76,17 @@ namespace Zalnenor.Mpc.Collections
         #region Collection Changes 
 
         /// <summary>
-        /// Any sort change other than a Move asks the host for the current page again as a filter
-        /// update.
+        /// The pager's filters carry one SortFilter per sort description, in order, beside its other
+        /// filters. Any sort change other than a Move asks the host for the current page again as a
+        /// filter update.
         /// </summary>
         private void OnSortDescriptionCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (this.Pager != null)
+                this.Pager.Filters = (this.Pager.Filters ?? new Filter[0]).Where(filter => !(filter is SortFilter))
+                    .Concat(_sortDescriptionCollection.Select(sort => (Filter)new SortFilter() { PropertyName = sort.PropertyName, Direction = sort.Direction }))
+                    .ToArray();
+
             // Reset Pager Here.
             if (e.Action != NotifyCollectionChangedAction.Move)
                 Refresh();

@@ -3,6 +3,7 @@ using System.Windows;
 using System.ComponentModel;
 using Zalnenor.Mpc.Collections;
 using Zalnenor.Mpc.Controllers;
+using Zalnenor.Mpc.Models;
 using Zalnenor.Mpc.Presenters;
 
 namespace Zalnenor.Mpc.States
@@ -129,6 +130,11 @@ namespace Zalnenor.Mpc.States
 
             _isModelValid = model.IsValid;
             UpdateAvailability();
+        }
+
+        protected override bool GetAvailability()
+        {
+            return _isModelValid;
         }
 
         private bool _isModelValid = true;

@@ -4,7 +4,7 @@ namespace Zalnenor.Mpc.States
     using System.Windows.Controls;
     using Zalnenor.Mpc.Presenters;
 
-    public class StateTemplate : DataTemplate, IStateTemplate
+    public class StateTemplate : DataTemplate, IStateTemplate, IContentDefinition
     {
         public string FocusControlName { get; set; }
 

@@ -100,7 +100,7 @@ namespace Zalnenor.Mpc.Wcf
 
         protected virtual void AddServiceHeaderBehavior( ServiceEndpoint serviceEndpoint )
         {
-            serviceEndpoint.Behaviors.Add( new ServiceHeaderBehavior() );
+            serviceEndpoint.EndpointBehaviors.Add( new ServiceHeaderBehavior() );
         }
 
         protected virtual Binding GetBinaryBinding()

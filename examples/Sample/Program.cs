@@ -1,0 +1,9 @@
+namespace Sample
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+        }
+    }
+}

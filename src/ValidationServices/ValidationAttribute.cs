@@ -1,0 +1,27 @@
+using System;
+
+namespace Zalnenor.Mpc.ValidationServices
+{
+    /// <summary>
+    /// Base of the attributes that mark a model's properties with a rule and the message given
+    /// when the rule fails.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public abstract class ValidationAttribute : Attribute
+    {
+        /// <summary>
+        /// The format of the message given when the value fails, set where the attribute is used.
+        /// </summary>
+        public string MessageFormat { get; set; }
+
+        public abstract bool Validate(object container, object data, string[] propertyNames);
+
+        /// <summary>
+        /// {0} in the format becomes the property name.
+        /// </summary>
+        public virtual string FormatMessage(string messageFormat, object container, object data, string name)
+        {
+            return String.Format(messageFormat, name);
+        }
+    }
+}
