@@ -140,6 +140,9 @@ namespace Zalnenor.Mpc.Models
 			// when validation throws.
 			try
 			{
+				if (!validate)
+					return;
+
 				var events = ValidationManager.Validate(this, new string[] { propertyName });
 				if (events.Length > 0)
 				{
