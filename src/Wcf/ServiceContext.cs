@@ -149,8 +149,8 @@ namespace Zalnenor.Mpc.Wcf
             // and reading its handlers throws. It is disposed once the callbacks return.
             using (InvokeContext<ArgType> context = asyncCompletedEventArgs.UserState as InvokeContext<ArgType>)
             {
-                // An error with no error handler falls through to the completed handler, which
-                // then reads Result.
+                // An error with no error handler falls through to the completed handler, with the
+                // default value: Result would rethrow the error.
                 if( asyncCompletedEventArgs.Error != null && context.ErrorEventHandler != null ) 
                 {
                     string completedMethodName = "Unknown";
@@ -181,7 +181,7 @@ namespace Zalnenor.Mpc.Wcf
                 else if( context.CompletedEventHandler != null )
                 {
                     var resultPropertyInfo = asyncCompletedEventArgs.GetType().GetProperty("Result");
-                    if( resultPropertyInfo != null )
+                    if( resultPropertyInfo != null && asyncCompletedEventArgs.Error == null )
                         context.CompletedEventHandler.Invoke(this, new EventHandlerArgs<ArgType>() { Value = (ArgType)resultPropertyInfo.GetValue(asyncCompletedEventArgs, null), Context = context.Context});
                     else
                         context.CompletedEventHandler.Invoke(this, new EventHandlerArgs<ArgType>() { Value = default(ArgType), Context = context.Context});
