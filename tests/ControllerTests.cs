@@ -27,6 +27,13 @@ namespace Zalnenor.Mpc.Tests
         }
 
         public bool Agreed { get; set; }
+
+        public int Stops { get; private set; }
+
+        public override void Stop()
+        {
+            Stops++;
+        }
     }
 
     public class SubmitAction : StateAction
@@ -101,6 +108,11 @@ namespace Zalnenor.Mpc.Tests
             app.Run("Submit");
             Assert.Equal("Done", app.StateName);
             Assert.Equal("Submitted", VisualStateManager.GetCurrentState(app.Parent));
+
+            // Letting the controller go stops its models.
+            Assert.Equal(0, app.Form.Stops);
+            app.Presenter.Controller = null;
+            Assert.Equal(1, app.Form.Stops);
         }
 
         [Fact]

@@ -22,7 +22,7 @@ namespace Zalnenor.Mpc.Tests
                 set { _name = value; RaisePropertyChanged(m => m.Name); }
             }
 
-            [RequiredEmailAddress(MessageFormat = "{0} is no e-mail address")]
+            [RequiredEmailAddress]
             public string Email
             {
                 get { return _email; }
@@ -51,7 +51,8 @@ namespace Zalnenor.Mpc.Tests
             Assert.False(person.IsValid);
             Assert.True(((INotifyDataErrorInfo)person).HasErrors);
             Assert.Equal(new[] { "Name needs 2 characters" }, Errors(person, "Name"));
-            Assert.Equal(new[] { "Email is no e-mail address" }, Errors(person, "Email"));
+            // An attribute without a MessageFormat still gives a reason that names the property.
+            Assert.Equal(new[] { "Email is not valid." }, Errors(person, "Email"));
             Assert.Empty(Errors(person, "Born"));
 
             // Each handler sees the property's results as already replaced.

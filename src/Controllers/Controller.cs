@@ -86,5 +86,14 @@ namespace Zalnenor.Mpc.Controllers
             if (_states.Count > 0)
                 SetCurrentState(_states[0].ItemName);
         }
+
+        /// <summary>
+        /// Called when the presenter lets the controller go: stops the models.
+        /// </summary>
+        internal void Stop()
+        {
+            foreach (var model in _models)
+                model.Stop();
+        }
     }
 }

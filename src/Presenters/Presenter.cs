@@ -14,7 +14,7 @@ namespace Zalnenor.Mpc.Presenters
 
         /// <summary>
         /// Identifies the Controller dependency property. Setting it starts the controller on this
-        /// presenter.
+        /// presenter; the controller it replaces is stopped.
         /// </summary>
         public static readonly DependencyProperty ControllerProperty = DependencyProperty.Register(
             "Controller",
@@ -30,6 +30,11 @@ namespace Zalnenor.Mpc.Presenters
 
         private static void OnControllerChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
+            var oldController = dependencyPropertyChangedEventArgs.OldValue as Controller;
+
+            if (oldController != null)
+                oldController.Stop();
+
             var controller = dependencyPropertyChangedEventArgs.NewValue as Controller;
 
             if (controller != null)
@@ -43,7 +48,7 @@ namespace Zalnenor.Mpc.Presenters
         /// </summary>
         public void SetContentDefinition(DataTemplate dataTemplate, IState oldState, IState newState)
         {
-            ContentTemplate = dataTemplate;
+            Content = dataTemplate.LoadContent();
         }
 
         /// <summary>

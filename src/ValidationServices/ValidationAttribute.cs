@@ -10,9 +10,10 @@ namespace Zalnenor.Mpc.ValidationServices
     public abstract class ValidationAttribute : Attribute
     {
         /// <summary>
-        /// The format of the message given when the value fails, set where the attribute is used.
+        /// The format of the message given when the value fails, set where the attribute is used;
+        /// without one the message names the property.
         /// </summary>
-        public string MessageFormat { get; set; }
+        public string MessageFormat { get; set; } = "{0} is not valid.";
 
         public abstract bool Validate(object container, object data, string[] propertyNames);
 

@@ -31,7 +31,6 @@ namespace System.Windows.Controls
     public class ContentControl : Control
     {
         private object content;
-        private DataTemplate contentTemplate;
 
         public object Content
         {
@@ -44,19 +43,6 @@ namespace System.Windows.Controls
                     DetachChild(content);
                     content = value;
                     AttachChild(value);
-                }
-            }
-        }
-
-        public DataTemplate ContentTemplate
-        {
-            get { return contentTemplate; }
-            set
-            {
-                contentTemplate = value;
-                if (value != null)
-                {
-                    Content = value.LoadContent();
                 }
             }
         }
