@@ -54,12 +54,6 @@ namespace System.Windows
         {
         }
 
-        internal string Name { get; private set; }
-
-        internal Type PropertyType { get; private set; }
-
-        internal Type OwnerType { get; private set; }
-
         internal PropertyMetadata Metadata { get; private set; }
 
         internal object DefaultValue { get; private set; }
@@ -68,9 +62,6 @@ namespace System.Windows
         {
             DependencyProperty property = new DependencyProperty
             {
-                Name = name,
-                PropertyType = propertyType,
-                OwnerType = ownerType,
                 Metadata = typeMetadata,
                 DefaultValue = typeMetadata != null && typeMetadata.DefaultValue != null ? typeMetadata.DefaultValue
                     : propertyType.IsValueType ? Activator.CreateInstance(propertyType) : null,
