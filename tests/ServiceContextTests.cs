@@ -134,6 +134,7 @@ namespace Zalnenor.Mpc.Tests
                 var args = Assert.IsType<EventHandlerArgs<string>>(result);
                 Assert.Null(args.Value);
                 Assert.Equal("basket", args.Context);
+                Assert.IsType<FaultException>(args.Error);
             }
         }
 

@@ -37,6 +37,12 @@ namespace Zalnenor.Mpc.Tests
             }
         }
 
+        public class Note : Model<Note>
+        {
+            [RequiredString]
+            public string Text { get; set; }
+        }
+
         private static string[] Errors(Person person, string name)
         {
             return ((INotifyDataErrorInfo)person).GetErrors(name).Cast<string>().ToArray();
@@ -84,6 +90,21 @@ namespace Zalnenor.Mpc.Tests
             Assert.Same(others, person.ValidationResults["Email"]);
             Assert.Equal(new[] { "Born", "Email" }, person.ValidationResults.Keys.OrderBy(k => k));
             Assert.False(person.IsValid);
+        }
+
+        [Fact]
+        public void ValidateAnnouncesTheErrorsItClears()
+        {
+            var note = new Note();
+            note.Validate();
+            var changed = new List<string>();
+            note.ErrorsChanged += (s, e) => changed.Add(e.PropertyName);
+
+            note.Text = "Hi";
+            note.Validate();
+
+            Assert.True(note.IsValid);
+            Assert.Contains("Text", changed);
         }
 
         // "Ab1!" counts number 1, alpha 3 (the '!' too), upper 1, lower 1, punctuation 1.

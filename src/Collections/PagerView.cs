@@ -321,7 +321,7 @@ namespace Zalnenor.Mpc.Collections
 
         bool ICollectionView.IsCurrentBeforeFirst
         {
-            get { return false; }
+            get { return _currentIndex < 0; }
         }
 
         bool ICollectionView.IsEmpty
@@ -331,7 +331,7 @@ namespace Zalnenor.Mpc.Collections
 
         /// <summary>
         /// CurrentChanging is raised as not cancelable, so handlers cannot veto the move. An item
-        /// not on the page sets the position to -1.
+        /// not on the page sets the position to -1 and returns false.
         /// </summary>
         bool ICollectionView.MoveCurrentTo(object item)
         {
@@ -348,7 +348,7 @@ namespace Zalnenor.Mpc.Collections
 
             this.OnPropertyChanged(new PropertyChangedEventArgs("CurrentItem"));
 
-            return true;
+            return newPosition >= 0;
         }
 
         bool ICollectionView.MoveCurrentToFirst()
@@ -388,7 +388,7 @@ namespace Zalnenor.Mpc.Collections
                 return ((ICollectionView)this).MoveCurrentTo(base[position]);
             }
 
-            return true;
+            return false;
         }
 
         bool ICollectionView.MoveCurrentToPrevious()

@@ -236,6 +236,7 @@ namespace Zalnenor.Mpc.Models
 		{
 			// Clearing first drops errors for properties that now pass, so only the results of
 			// this run remain.
+			var clearedProperties = new List<string>(_validationResults.Keys);
 			_validationResults.Clear(); //Reset all of the validation rules so they can be rechecked.
 
 			var events = ValidationManager.Validate(this, new string[] { });
@@ -254,11 +255,17 @@ namespace Zalnenor.Mpc.Models
 			//Raise the event for each property being tested
 			if (_errorChanged != null)
 			{
-				// ErrorsChanged is raised only for properties that still have errors after this
-				// run.
+				// ErrorsChanged is raised for properties that have errors after this run, and for
+				// those whose earlier errors this run cleared.
 				foreach (var key in _validationResults.Keys)
 				{
 					_errorChanged(this, new System.ComponentModel.DataErrorsChangedEventArgs(key));
+				}
+
+				foreach (var key in clearedProperties)
+				{
+					if (_validationResults.ContainsKey(key) == false)
+						_errorChanged(this, new System.ComponentModel.DataErrorsChangedEventArgs(key));
 				}
 			}
 		}

@@ -58,14 +58,14 @@ namespace Zalnenor.Mpc.States
 
             if ( !string.IsNullOrEmpty( ModelItemName ) )
             {
-                // Subscribes to the model once per Start. Calling Start more than once adds more
-                // handlers.
+                // Subscribes to the model once, however often Start is called.
                 var model = GetModel( ModelItemName );
 
                 if ( model != null )
                 {
                     _isModelValid = model.IsValid;
 
+                    model.PropertyChanged -= OnModelPropertyChanged;
                     model.PropertyChanged += OnModelPropertyChanged;
                     UpdateAvailability();
                 }
@@ -100,9 +100,9 @@ namespace Zalnenor.Mpc.States
             if (stateActionResult.Successful)
             {
                 // The state is changed before the visual state, so the parent presenter is updated
-                // after the move. Whitespace-only names are ignored.
+                // after the move. Whitespace-only names and a missing controller are ignored.
                 MoveToNextState();
-                if (NextVisualState != null  && NextVisualState.Trim().Length > 0 ) Controller.Presenter.SetParentVisualState(NextVisualState);
+                if (NextVisualState != null  && NextVisualState.Trim().Length > 0 && Controller != null ) Controller.Presenter.SetParentVisualState(NextVisualState);
             }
             else
             {

@@ -23,27 +23,34 @@ namespace Zalnenor.Mpc.ValidationServices
         }
 
         /// <summary>
-        /// The element must be a FrameworkElement or the cast throws. Each assignment adds another
-        /// handler. The list is read when the event fires, so errors go to whichever list is set
-        /// then.
+        /// The element must be a FrameworkElement or the cast throws. The handler is attached once,
+        /// however often the list is set. The list is read when the event fires, so errors go to
+        /// whichever list is set then, and to none while it is null.
         /// </summary>
         public static void ErrorsChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             FrameworkElement fe = (FrameworkElement)obj;
 
-            fe.BindingValidationError += (sender, e) =>
-            {
-                if (e.Action == ValidationErrorEventAction.Added)
-                {
-                    GetErrors(obj).Add(e.Error);
-                }
+            fe.BindingValidationError -= OnBindingValidationError;
+            fe.BindingValidationError += OnBindingValidationError;
+        }
 
-                else
-                {
-                    // Every action other than Added removes the error.
-                    GetErrors(obj).Remove(e.Error);
-                }
-            };
+        private static void OnBindingValidationError(object sender, ValidationErrorEventArgs e)
+        {
+            var errors = GetErrors((DependencyObject)sender);
+            if (errors == null)
+                return;
+
+            if (e.Action == ValidationErrorEventAction.Added)
+            {
+                errors.Add(e.Error);
+            }
+
+            else
+            {
+                // Every action other than Added removes the error.
+                errors.Remove(e.Error);
+            }
         }
     }
 }

@@ -150,7 +150,7 @@ namespace Zalnenor.Mpc.Wcf
             using (InvokeContext<ArgType> context = asyncCompletedEventArgs.UserState as InvokeContext<ArgType>)
             {
                 // An error with no error handler falls through to the completed handler, with the
-                // default value: Result would rethrow the error.
+                // default value and the error: Result would rethrow the error.
                 if( asyncCompletedEventArgs.Error != null && context.ErrorEventHandler != null ) 
                 {
                     string completedMethodName = "Unknown";
@@ -184,7 +184,7 @@ namespace Zalnenor.Mpc.Wcf
                     if( resultPropertyInfo != null && asyncCompletedEventArgs.Error == null )
                         context.CompletedEventHandler.Invoke(this, new EventHandlerArgs<ArgType>() { Value = (ArgType)resultPropertyInfo.GetValue(asyncCompletedEventArgs, null), Context = context.Context});
                     else
-                        context.CompletedEventHandler.Invoke(this, new EventHandlerArgs<ArgType>() { Value = default(ArgType), Context = context.Context});
+                        context.CompletedEventHandler.Invoke(this, new EventHandlerArgs<ArgType>() { Value = default(ArgType), Context = context.Context, Error = asyncCompletedEventArgs.Error});
                 }
             }
         }
