@@ -10,8 +10,8 @@ namespace Zalnenor.Mpc.ValidationServices.Attributes
         /// </summary>
         public override bool Validate(object container, object data, string[] propertyNames)
         {
-            var email = data as DateTime?;
-            return email != null && email != DateTime.MaxValue && email != DateTime.MinValue;
+            var date = data as DateTime?;
+            return date != null && date != DateTime.MaxValue && date != DateTime.MinValue;
         }
     }
 }

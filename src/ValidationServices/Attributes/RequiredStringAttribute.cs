@@ -11,37 +11,37 @@ namespace Zalnenor.Mpc.ValidationServices.Attributes
         /// first. Every other non-upper character, including spaces and symbols, counts as
         /// lowercase. For example, "Ab1!" gives number 1, alpha 3, upper 1, lower 1, punctuation 1.
         /// </summary>
-        private class CharaterCount
+        private class CharacterCount
         {
-            public int NumberCharaters = 0;
-            public int AlphaCharaters = 0;
-            public int LowerCaseCharaters = 0;
-            public int UppperCaseCharaters = 0;
-            public int PunctuationCharaters = 0;
+            public int NumberCharacters = 0;
+            public int AlphaCharacters = 0;
+            public int LowerCaseCharacters = 0;
+            public int UpperCaseCharacters = 0;
+            public int PunctuationCharacters = 0;
 
-            public CharaterCount(string text)
+            public CharacterCount(string text)
             {
 
                 foreach (char c in text)
                 {
                     if (char.IsNumber(c))
-                        NumberCharaters++;
+                        NumberCharacters++;
                     else
                     {
-                        AlphaCharaters++;
+                        AlphaCharacters++;
 
 
                         if (char.IsPunctuation(c))
                         {
-                            PunctuationCharaters++;
+                            PunctuationCharacters++;
                         }
                         else if (char.IsUpper(c))
                         {
-                            UppperCaseCharaters++;
+                            UpperCaseCharacters++;
                         }
                         else
                         {
-                            LowerCaseCharaters++;
+                            LowerCaseCharacters++;
                         }
                     }
                 }
@@ -96,41 +96,41 @@ namespace Zalnenor.Mpc.ValidationServices.Attributes
         /// </summary>
         public override bool Validate(object container, object data, string[] propertyNames)
         {
-            bool v = true;
-            string x = data as string;
-            if (!string.IsNullOrEmpty(x))
+            bool isValid = true;
+            string text = data as string;
+            if (!string.IsNullOrEmpty(text))
             {
                 // Trimming first keeps leading and trailing spaces out of the length and the
                 // counts. Whitespace-only input trims to empty and still passes when no minimum is
                 // set.
-                x = x.Trim();
-                var count = new CharaterCount(x);
+                text = text.Trim();
+                var count = new CharacterCount(text);
 
                 if (MinimumLength > 0)
-                    v &= (x.Length >= MinimumLength);
+                    isValid &= (text.Length >= MinimumLength);
                 if (MaximumLength > 0)
-                    v &= (x.Length <= MaximumLength);
+                    isValid &= (text.Length <= MaximumLength);
                 if (MinimumNumericCharacters > 0)
-                    v &= (count.NumberCharaters >= MinimumNumericCharacters);
+                    isValid &= (count.NumberCharacters >= MinimumNumericCharacters);
                 if (MinimumAlphaCharacters > 0)
-                    v &= (count.AlphaCharaters >= MinimumAlphaCharacters);
+                    isValid &= (count.AlphaCharacters >= MinimumAlphaCharacters);
                 if (MinimumUpperCaseCharacters > 0)
-                    v &= (count.UppperCaseCharaters >= MinimumUpperCaseCharacters);
+                    isValid &= (count.UpperCaseCharacters >= MinimumUpperCaseCharacters);
                 if (MinimumLowerCaseCharacters > 0)
-                    v &= (count.LowerCaseCharaters >= MinimumLowerCaseCharacters);
+                    isValid &= (count.LowerCaseCharacters >= MinimumLowerCaseCharacters);
                 if (MinimumPunctuationCharacters > 0)
-                    v &= (count.PunctuationCharaters >= MinimumPunctuationCharacters);
+                    isValid &= (count.PunctuationCharacters >= MinimumPunctuationCharacters);
 
 
             }
             else
             {
-                v = false;
+                isValid = false;
             }
 
 
 
-            return v;
+            return isValid;
         }
 
         public override string FormatMessage(string messageFormat, object container, object data, string name)
