@@ -7,6 +7,6 @@ namespace Zalnenor.Mpc.States
         /// <summary>
         /// Applies this content to the presenter when moving from oldState to newState.
         /// </summary>
-        void Execute (Presenter presetner, IState oldState, IState newState);
+        void Execute (Presenter presenter, IState oldState, IState newState);
     }
 }

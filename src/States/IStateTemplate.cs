@@ -7,6 +7,6 @@ namespace Zalnenor.Mpc.States
     /// </summary>
     public interface IStateTemplate
     {
-        void Execute(Presenter presetner, IState oldState, IState newState);
+        void Execute(Presenter presenter, IState oldState, IState newState);
     }
 }
