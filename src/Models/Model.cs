@@ -30,33 +30,33 @@ namespace Zalnenor.Mpc.Models
 			add
 			{
 				var propertyChanged = _explicitPropertyChanged;
-				PropertyChangedEventHandler Originalvalue;
+				PropertyChangedEventHandler originalValue;
 				do
 				{
-					Originalvalue = propertyChanged;
+					originalValue = propertyChanged;
 #pragma warning disable 0728
-					var newValue = (PropertyChangedEventHandler)Delegate.Combine(Originalvalue, value);
+					var newValue = (PropertyChangedEventHandler)Delegate.Combine(originalValue, value);
 #pragma warning restore 0728
 					// Lock-free subscription: delegates are immutable, so a new combined delegate
 					// is built and swapped in only if the field still holds the value it was built
 					// from. If another thread changed the field in between, the loop retries with
 					// the newer value.
-					propertyChanged = System.Threading.Interlocked.CompareExchange(ref _explicitPropertyChanged, newValue, Originalvalue);
-				} while (propertyChanged != Originalvalue);
+					propertyChanged = System.Threading.Interlocked.CompareExchange(ref _explicitPropertyChanged, newValue, originalValue);
+				} while (propertyChanged != originalValue);
 			}
 
 			remove
 			{
 				var propertyChanged = _explicitPropertyChanged;
-				PropertyChangedEventHandler Originalvalue;
+				PropertyChangedEventHandler originalValue;
 				do
 				{
-					Originalvalue = propertyChanged;
-					var newValue = (PropertyChangedEventHandler)Delegate.Remove(Originalvalue, value);
+					originalValue = propertyChanged;
+					var newValue = (PropertyChangedEventHandler)Delegate.Remove(originalValue, value);
 					// Same compare-and-swap retry as in add, so concurrent removals and additions
 					// are not lost.
-					propertyChanged = System.Threading.Interlocked.CompareExchange(ref _explicitPropertyChanged, newValue, Originalvalue);
-				} while (propertyChanged != Originalvalue);
+					propertyChanged = System.Threading.Interlocked.CompareExchange(ref _explicitPropertyChanged, newValue, originalValue);
+				} while (propertyChanged != originalValue);
 			}
 		}
 
@@ -143,11 +143,11 @@ namespace Zalnenor.Mpc.Models
 				if (!validate)
 					return;
 
-				var events = ValidationManager.Validate(this, new string[] { propertyName });
-				if (events.Length > 0)
+				var results = ValidationManager.Validate(this, new string[] { propertyName });
+				if (results.Length > 0)
 				{
 					// Replaces, rather than appends to, any earlier results for this property.
-					_validationResults[propertyName] = new List<ValidationResult>(events);
+					_validationResults[propertyName] = new List<ValidationResult>(results);
 					this.IsValid = false;
 				}
 				else
@@ -179,12 +179,11 @@ namespace Zalnenor.Mpc.Models
 			// controller. Changes made before then fire no maps.
 			if (_controller != null)
 			{
-				// The presenter must be a DependencyObject or this cast throws. Calls from other
-				// threads re-post themselves onto the presenter's dispatcher and run
-				// asynchronously.
-				if (((System.Windows.DependencyObject)_controller.Presenter).Dispatcher.CheckAccess() == false)
+				// Calls from other threads re-post themselves onto the presenter's dispatcher and
+				// run asynchronously.
+				if (_controller.Presenter.Dispatcher.CheckAccess() == false)
 				{
-					((System.Windows.DependencyObject)_controller.Presenter).Dispatcher.BeginInvoke(() => OnInvokeVisualStateMapForPropertyChanged(propertyName));
+					_controller.Presenter.Dispatcher.BeginInvoke(() => OnInvokeVisualStateMapForPropertyChanged(propertyName));
 				}
 				else
 				{
@@ -239,8 +238,8 @@ namespace Zalnenor.Mpc.Models
 			var clearedProperties = new List<string>(_validationResults.Keys);
 			_validationResults.Clear(); //Reset all of the validation rules so they can be rechecked.
 
-			var events = ValidationManager.Validate(this, new string[] { });
-			foreach (var validationResult in events)
+			var results = ValidationManager.Validate(this, new string[] { });
+			foreach (var validationResult in results)
 			{
 				// Groups the flat result list by property name, one list per property.
 				if (_validationResults.ContainsKey(validationResult.Property) == false)
@@ -280,7 +279,7 @@ namespace Zalnenor.Mpc.Models
 		{
 		}
 
-		#region Implementation of INotifyDataInfo
+		#region Implementation of INotifyDataErrorInfo
 
 		/// <summary>
 		/// Event raised when a validation error occurs or changes
@@ -290,26 +289,26 @@ namespace Zalnenor.Mpc.Models
 			add
 			{
 				var changed = _errorChanged;
-				System.EventHandler<System.ComponentModel.DataErrorsChangedEventArgs> Originalvalue;
+				System.EventHandler<System.ComponentModel.DataErrorsChangedEventArgs> originalValue;
 				do
 				{
-					Originalvalue = changed;
+					originalValue = changed;
 #pragma warning disable 0728
-					var newValue = (System.EventHandler<System.ComponentModel.DataErrorsChangedEventArgs>)Delegate.Combine(Originalvalue, value);
+					var newValue = (System.EventHandler<System.ComponentModel.DataErrorsChangedEventArgs>)Delegate.Combine(originalValue, value);
 #pragma warning restore 0728
-					changed = System.Threading.Interlocked.CompareExchange(ref _errorChanged, newValue, Originalvalue);
-				} while (changed != Originalvalue);
+					changed = System.Threading.Interlocked.CompareExchange(ref _errorChanged, newValue, originalValue);
+				} while (changed != originalValue);
 			}
 			remove
 			{
 				var changed = _errorChanged;
-				System.EventHandler<System.ComponentModel.DataErrorsChangedEventArgs> Originalvalue;
+				System.EventHandler<System.ComponentModel.DataErrorsChangedEventArgs> originalValue;
 				do
 				{
-					Originalvalue = changed;
-					var newValue = (EventHandler<DataErrorsChangedEventArgs>)Delegate.Remove(Originalvalue, value);
-					changed = System.Threading.Interlocked.CompareExchange(ref _errorChanged, newValue, Originalvalue);
-				} while (changed != Originalvalue);
+					originalValue = changed;
+					var newValue = (EventHandler<DataErrorsChangedEventArgs>)Delegate.Remove(originalValue, value);
+					changed = System.Threading.Interlocked.CompareExchange(ref _errorChanged, newValue, originalValue);
+				} while (changed != originalValue);
 			}
 		}
 
