@@ -102,7 +102,7 @@ namespace Zalnenor.Mpc.Collections
             get { return _count; }
             // PageCount is ceil(count / pageSize), never below 1. For example, 25 items at size 10
             // give 3 pages, and 0 items give 1 page.
-            set { _count = value; int pageCount = (int)Math.Ceiling((double)_count / (double)_pageSize); if (pageCount < 1) pageCount = 1; PageCount = pageCount; }
+            set { _count = value; int pageCount = (int)Math.Ceiling((double)_count / _pageSize); if (pageCount < 1) pageCount = 1; PageCount = pageCount; }
         }
 
         /// <summary>

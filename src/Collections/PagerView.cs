@@ -84,7 +84,7 @@ namespace Zalnenor.Mpc.Collections
         {
             if (this.Pager != null)
                 this.Pager.Filters = (this.Pager.Filters ?? new Filter[0]).Where(filter => !(filter is SortFilter))
-                    .Concat(_sortDescriptionCollection.Select(sort => (Filter)new SortFilter() { PropertyName = sort.PropertyName, Direction = sort.Direction }))
+                    .Concat(_sortDescriptionCollection.Select(sort => new SortFilter() { PropertyName = sort.PropertyName, Direction = sort.Direction }))
                     .ToArray();
 
             // Reset Pager Here.
@@ -422,7 +422,7 @@ namespace Zalnenor.Mpc.Collections
 
         #endregion
 
-        #region IPagedCollectinView 
+        #region IPagedCollectionView 
 
         bool IPagedCollectionView.CanChangePage
         {
