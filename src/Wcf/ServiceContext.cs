@@ -41,12 +41,8 @@ namespace Zalnenor.Mpc.Wcf
         {
             var serviceClientType = serviceClient.GetType();
             var eventInfos = serviceClientType.GetEvents();
-            var methodInfos = serviceClientType.GetMethods();
             // Strips the 9-character "Completed" suffix, so "GetItemsCompleted" yields "GetItems".
             var eventNames = eventInfos.Where( eventInfo => eventInfo.Name.EndsWith( "Completed" ) ).Select( eventInfo => eventInfo.Name.Remove( eventInfo.Name.Length - 9 ) );
-            // Drops the 5-character "Async" suffix to match methods such as "GetItemsAsync" to
-            // their events. A public method name shorter than five characters makes Remove throw.
-            var methodNames = methodInfos.Where( methodInfo => eventNames.Contains( methodInfo.Name.Remove( methodInfo.Name.Length - 5 ) ) ).Select( methodInfo => methodInfo.Name );
 
             foreach (var eventName in eventNames)
             {
@@ -78,9 +74,7 @@ namespace Zalnenor.Mpc.Wcf
 
         protected virtual EndpointAddress GetEndpointAddress()
         {
-            EndpointAddress endpointAddress = new EndpointAddress(GetServiceUri());
-
-            return endpointAddress;
+            return new EndpointAddress(GetServiceUri());
         }
 
         protected virtual Binding GetTextBinding()
